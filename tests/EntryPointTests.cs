@@ -5,11 +5,21 @@ using Xunit;
 
 namespace EncryptLib.Tests
 {
-    // The commands as the host calls them, after its folder, where the stand-ins are.
+    // The commands as the host calls them, after its folder, where the stand-ins are. Those that answer
+    // through SetSharedMem share /dev/shm/EncryptInterface, so they stay in this one class, whose tests
+    // run one after another.
     public class EntryPointTests
     {
+        private const string SharedMem = "/dev/shm/EncryptInterface";
         private const string Key = "0123456789abcdef";
         private static readonly string Dir = Path.GetDirectoryName(typeof(EntryPointTests).Assembly.Location) + "/||";
+
+        private static string CallForSharedMem(Func<string, int> entryPoint, string command)
+        {
+            File.Delete(SharedMem);
+            Assert.Equal(1, entryPoint(Dir + command));
+            return File.ReadAllText(SharedMem);
+        }
 
         private static string EncryptToFile(string text)
         {
@@ -28,6 +38,30 @@ namespace EncryptLib.Tests
 
             Assert.Equal(1, COMInterfaceClass.EntryPoint(Dir + "AesDecryptFile||" + encrypted + "||" + decrypted + "||" + Key));
             Assert.Equal("line one\nline two\n", File.ReadAllText(decrypted));
+        }
+
+        [Fact]
+        public void StringCommandsHandTheirResultToSetSharedMem()
+        {
+            Assert.Equal("ERR4RfyKaaWKLKWrbWUifw==", CallForSharedMem(COMInterfaceClass.EntryPoint, "GetEncodeString||hello world||" + Key));
+            Assert.Equal("hello world", CallForSharedMem(COM64InterfaceClass.EntryPoint, "GetDecodeString||ERR4RfyKaaWKLKWrbWUifw==||" + Key));
+        }
+
+        [Fact]
+        public void GetAesDecryptFileDataGivesTheSourceText()
+        {
+            string encrypted = EncryptToFile("加密文件 data");
+
+            Assert.Equal("加密文件 data", CallForSharedMem(COMInterfaceClass.EntryPoint, "GetAesDecryptFileData||" + encrypted + "||" + Key));
+        }
+
+        [Fact]
+        public void GetAppVryEncryptsForThePrivateKey()
+        {
+            string cipher = CallForSharedMem(COM64InterfaceClass.EntryPoint, "GetAppVry||app 1.0||" + TestKeys.Public);
+
+            byte[] plain = Encrypt.FromPEM(TestKeys.Pkcs8Private).Decrypt(Convert.FromBase64String(cipher), true);
+            Assert.Equal("app 1.0", System.Text.Encoding.UTF8.GetString(plain));
         }
 
         [Fact]
