@@ -9,7 +9,7 @@ namespace EncryptLib
         {
             List<string> Params = new List<string>();
             int start = 0;
-            for (int i = sParam.IndexOf("||"); i > start; start = i + 2, i = sParam.IndexOf("||", start))
+            for (int i = sParam.IndexOf("||"); i >= start; start = i + 2, i = sParam.IndexOf("||", start))
             {
                 Params.Add(sParam.Substring(start, i - start));
 
@@ -74,7 +74,7 @@ namespace EncryptLib
         {
             List<string> Params = new List<string>();
             int start = 0;
-            for (int i = sParam.IndexOf("||"); i > start; start = i + 2, i = sParam.IndexOf("||", start))
+            for (int i = sParam.IndexOf("||"); i >= start; start = i + 2, i = sParam.IndexOf("||", start))
             {
                 Params.Add(sParam.Substring(start, i - start));
             }

@@ -45,6 +45,7 @@ namespace EncryptLib.Tests
         {
             Assert.Equal("ERR4RfyKaaWKLKWrbWUifw==", CallForSharedMem(COMInterfaceClass.EntryPoint, "GetEncodeString||hello world||" + Key));
             Assert.Equal("hello world", CallForSharedMem(COM64InterfaceClass.EntryPoint, "GetDecodeString||ERR4RfyKaaWKLKWrbWUifw==||" + Key));
+            Assert.Equal("VbCNmoRVf/Pbs+hJbhJEcQ==", CallForSharedMem(COMInterfaceClass.EntryPoint, "GetEncodeString||||" + Key));
         }
 
         [Fact]
