@@ -120,7 +120,7 @@ namespace EncryptLib
             apes.IV = ivBtes;
             //获取当前时间
             DateTime date = DateTime.Now;
-            string dt = date.ToString("yyyy/MM/dd/HH/mm/ss");
+            string dt = date.ToString("yyyy/MM/dd/HH/mm/ss", System.Globalization.CultureInfo.InvariantCulture);
             //转换为字节,每个字节19长度
             byte[] d1 = Encoding.UTF8.GetBytes(dt);
             using (FileStream fs = new FileStream(sourceFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))

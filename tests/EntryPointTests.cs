@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using EncryptLib;
 using Xunit;
@@ -33,11 +34,20 @@ namespace EncryptLib.Tests
         [Fact]
         public void AesFileCommandsRoundTrip()
         {
-            string encrypted = EncryptToFile("line one\nline two\n");
-            string decrypted = Path.GetTempFileName();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("hu-HU"); // a date separator of ". " must not change the 19-byte salt
+            try
+            {
+                string encrypted = EncryptToFile("line one\nline two\n");
+                string decrypted = Path.GetTempFileName();
 
-            Assert.Equal(1, COMInterfaceClass.EntryPoint(Dir + "AesDecryptFile||" + encrypted + "||" + decrypted + "||" + Key));
-            Assert.Equal("line one\nline two\n", File.ReadAllText(decrypted));
+                Assert.Equal(1, COMInterfaceClass.EntryPoint(Dir + "AesDecryptFile||" + encrypted + "||" + decrypted + "||" + Key));
+                Assert.Equal("line one\nline two\n", File.ReadAllText(decrypted));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
