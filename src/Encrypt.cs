@@ -110,14 +110,14 @@ namespace EncryptLib
             {
                 return;
             }
-            Aes apes = new AesCryptoServiceProvider();
+            Aes aes = new AesCryptoServiceProvider();
             MD5 md5 = new MD5CryptoServiceProvider();
 
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
-            apes.Key = keyBytes;
-            apes.IV = ivBtes;
+            aes.Key = keyBytes;
+            aes.IV = ivBtes;
             //获取当前时间
             DateTime date = DateTime.Now;
             string dt = date.ToString("yyyy/MM/dd/HH/mm/ss", System.Globalization.CultureInfo.InvariantCulture);
@@ -129,7 +129,7 @@ namespace EncryptLib
                 {
                     byte[] b = new byte[fs.Length];
                     fs.Read(b, 0, b.Length);
-                    using (CryptoStream cs = new CryptoStream(enFS, apes.CreateEncryptor(), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(enFS, aes.CreateEncryptor(), CryptoStreamMode.Write))
                     {
                         cs.Write(d1, 0, d1.Length);
                         cs.Write(b, 0, b.Length);
@@ -151,12 +151,12 @@ namespace EncryptLib
             {
                 return;
             }
-            Aes apes = new AesCryptoServiceProvider();
+            Aes aes = new AesCryptoServiceProvider();
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
-            apes.Key = keyBytes;
-            apes.IV = ivBtes;
+            aes.Key = keyBytes;
+            aes.IV = ivBtes;
             using (FileStream fs = new FileStream(encryptFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 using (FileStream deFS = new FileStream(decryptFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
@@ -165,7 +165,7 @@ namespace EncryptLib
                     fs.Read(d, 0, d.Length);
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        using (CryptoStream cs = new CryptoStream(ms, apes.CreateDecryptor(), CryptoStreamMode.Write))
+                        using (CryptoStream cs = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Write))
                         {
                             cs.Write(d, 0, d.Length);
                             cs.FlushFinalBlock();
@@ -190,12 +190,12 @@ namespace EncryptLib
             {
                 return result;
             }
-            Aes apes = new AesCryptoServiceProvider();
+            Aes aes = new AesCryptoServiceProvider();
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
-            apes.Key = keyBytes;
-            apes.IV = ivBtes;
+            aes.Key = keyBytes;
+            aes.IV = ivBtes;
             try
             {
                 using (FileStream fs = new FileStream(encryptFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
@@ -205,7 +205,7 @@ namespace EncryptLib
                         byte[] d = new byte[fs.Length];
                         fs.Read(d, 0, d.Length);
 
-                        using (CryptoStream cs = new CryptoStream(ms, apes.CreateDecryptor(), CryptoStreamMode.Write))
+                        using (CryptoStream cs = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Write))
                         {
                             cs.Write(d, 0, d.Length);
                             cs.FlushFinalBlock();
