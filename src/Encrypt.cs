@@ -9,7 +9,7 @@ namespace EncryptLib
     public class Encrypt : EncryptTool
     {
         #region "AES 字符串加密"
-        private string DoAesEncrypt(string Source, byte[] keyBytes, byte[] ivBtes)
+        private string DoAesEncrypt(string Source, byte[] keyBytes, byte[] ivBytes)
         {
             string result = "";
             try
@@ -17,7 +17,7 @@ namespace EncryptLib
                 //使用aes算法 加密
                 Aes aesAlg = new AesCryptoServiceProvider();
                 aesAlg.Key = keyBytes;
-                aesAlg.IV = ivBtes;
+                aesAlg.IV = ivBytes;
 
                 ICryptoTransform encryptor = aesAlg.CreateEncryptor();//创建对称加密器对象
                 byte[] byte_source = Encoding.UTF8.GetBytes(Source);
@@ -37,7 +37,7 @@ namespace EncryptLib
             return result;
         }
 
-        private string DoAesDecrypt(string Source, byte[] keyBytes, byte[] ivBtes)
+        private string DoAesDecrypt(string Source, byte[] keyBytes, byte[] ivBytes)
         {
             string result = "";
             try
@@ -45,7 +45,7 @@ namespace EncryptLib
                 //使用aes算法  解密
                 Aes aesAlg = new AesCryptoServiceProvider();
                 aesAlg.Key = keyBytes;
-                aesAlg.IV = ivBtes;
+                aesAlg.IV = ivBytes;
                 ICryptoTransform decry_Transform = aesAlg.CreateDecryptor();
                 byte[] txtBytes = Convert.FromBase64String(Source);
                 using (MemoryStream memoryStream = new MemoryStream())
@@ -67,15 +67,15 @@ namespace EncryptLib
         public string AesEncryptBase64(string SourceStr, string CryptoKey, string CryptoIv)
         {
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = Encoding.UTF8.GetBytes(CryptoIv);
-            return this.DoAesEncrypt(SourceStr, keyBytes, ivBtes);
+            byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
+            return this.DoAesEncrypt(SourceStr, keyBytes, ivBytes);
         }
 
         public string AesDecryptBase64(string SourceStr, string CryptoKey, string CryptoIv)
         {
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = Encoding.UTF8.GetBytes(CryptoIv);
-            return this.DoAesDecrypt(SourceStr, keyBytes, ivBtes);
+            byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
+            return this.DoAesDecrypt(SourceStr, keyBytes, ivBytes);
         }
         #endregion
 
@@ -84,16 +84,16 @@ namespace EncryptLib
         {
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
-            return this.DoAesEncrypt(Source, keyBytes, ivBtes);
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            return this.DoAesEncrypt(Source, keyBytes, ivBytes);
         }
 
         public string GetDecodeString(string Source, string CryptoKey)
         {
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
-            return this.DoAesDecrypt(Source, keyBytes, ivBtes);
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            return this.DoAesDecrypt(Source, keyBytes, ivBytes);
         }
 
         #endregion
@@ -114,10 +114,10 @@ namespace EncryptLib
             MD5 md5 = new MD5CryptoServiceProvider();
 
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
             aes.Key = keyBytes;
-            aes.IV = ivBtes;
+            aes.IV = ivBytes;
             //获取当前时间
             DateTime date = DateTime.Now;
             string dt = date.ToString("yyyy/MM/dd/HH/mm/ss", System.Globalization.CultureInfo.InvariantCulture);
@@ -154,9 +154,9 @@ namespace EncryptLib
             Aes aes = new AesCryptoServiceProvider();
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
             aes.Key = keyBytes;
-            aes.IV = ivBtes;
+            aes.IV = ivBytes;
             using (FileStream fs = new FileStream(encryptFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 using (FileStream deFS = new FileStream(decryptFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
@@ -193,9 +193,9 @@ namespace EncryptLib
             Aes aes = new AesCryptoServiceProvider();
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
             aes.Key = keyBytes;
-            aes.IV = ivBtes;
+            aes.IV = ivBytes;
             try
             {
                 using (FileStream fs = new FileStream(encryptFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
